@@ -131,6 +131,7 @@ public class Adapter : AdapterBase {
 
 		// set to null
 		Name = UNKNOWN;
+		SoftwareVersion = UNKNOWN;
 		ProductCode = PRODUCT_CODE_NONE;
 
 		// mark not connected

@@ -240,8 +240,6 @@ public class AdapterBase {
 		get {
 			return softwareVersion;
 		}
-		// Disconnect never resets this, so the last version read stays after a disconnect, while
-		// the name goes back to Unknown.
 		protected set {
 
 			// if changed

@@ -1,0 +1,115 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.IO.Ports;
+using System.Windows.Forms;
+
+namespace DotS {
+    /// <summary>
+    /// Main window: connects to the adapter through one serial port and shows what it reports.
+    /// </summary>
+    public class dotSForm : Form {
+        private SerialInterface serialInterface;
+        private Adapter adapter;
+
+        private ComboBox portBox;
+        private Button connectButton;
+        private Button disconnectButton;
+        private Label nameLabel;
+        private Label versionLabel;
+
+        public dotSForm() {
+            Text = "DotS";
+            ClientSize = new Size( 640, 480 );
+
+            serialInterface = new SerialInterface( 9600, Parity.None, 8, StopBits.One, 1000 );
+            adapter = new Adapter( serialInterface );
+
+            portBox = new ComboBox();
+            portBox.Name = "portBox";
+            portBox.DropDownStyle = ComboBoxStyle.DropDown;
+            portBox.Items.AddRange( SerialPort.GetPortNames() );
+            portBox.SetBounds( 10, 10, 200, 25 );
+            portBox.Parent = this;
+
+            connectButton = CreateButton( "connectButton", "Connect", 220, 10, new EventHandler( connectButton_Click ) );
+            disconnectButton = CreateButton( "disconnectButton", "Disconnect", 310, 10, new EventHandler( disconnectButton_Click ) );
+
+            nameLabel = CreateLabel( "nameLabel", 10, 45 );
+            versionLabel = CreateLabel( "versionLabel", 220, 45 );
+            adapter_NameChanged( adapter.Name );
+            adapter_SoftwareVersionChanged( adapter.SoftwareVersion );
+
+            adapter.NameChanged += new Event<string>( adapter_NameChanged );
+            adapter.SoftwareVersionChanged += new Event<string>( adapter_SoftwareVersionChanged );
+            adapter.Connected += new Event( UpdateControls );
+            adapter.Disconnected += new Event( UpdateControls );
+            serialInterface.Connected += new Event( UpdateControls );
+            serialInterface.Disconnected += new Event( UpdateControls );
+            FormClosed += new FormClosedEventHandler( dotSForm_FormClosed );
+
+            UpdateControls();
+        }
+
+        private Button CreateButton( string name, string text, int x, int y, EventHandler click ) {
+            Button button = new Button();
+            button.Name = name;
+            button.Text = text;
+            button.SetBounds( x, y, 85, 25 );
+            button.Click += click;
+            button.Parent = this;
+            return button;
+        }
+
+        private Label CreateLabel( string name, int x, int y ) {
+            Label label = new Label();
+            label.Name = name;
+            label.SetBounds( x, y, 200, 25 );
+            label.Parent = this;
+            return label;
+        }
+
+        private void adapter_NameChanged( string name ) {
+            nameLabel.Text = "Adapter: " + name;
+        }
+
+        private void adapter_SoftwareVersionChanged( string version ) {
+            versionLabel.Text = "Version: " + version;
+        }
+
+        private void connectButton_Click( object sender, EventArgs e ) {
+            try {
+                serialInterface.Connect( portBox.Text );
+                adapter.Connect();
+            } catch ( AdapterUnsupportedException ex ) {
+                FailConnect( "The adapter " + ex.Name + " is not supported." );
+            } catch ( TimeoutException ) {
+                FailConnect( "The adapter did not answer." );
+            } catch ( Exception ex ) when ( ex is IOException || ex is ArgumentException || ex is UnauthorizedAccessException ) {
+                FailConnect( ex.Message );
+            }
+        }
+
+        private void FailConnect( string message ) {
+            serialInterface.Disconnect();
+            MessageBox.Show( this, message, "Connect" );
+        }
+
+        private void disconnectButton_Click( object sender, EventArgs e ) {
+            adapter.Disconnect();
+            serialInterface.Disconnect();
+        }
+
+        private void dotSForm_FormClosed( object sender, FormClosedEventArgs e ) {
+            serialInterface.Dispose();
+        }
+
+        private void UpdateControls() {
+            bool connected = adapter.IsConnected && serialInterface.IsConnected;
+
+            portBox.Enabled = !connected;
+            connectButton.Enabled = !connected;
+            disconnectButton.Enabled = connected;
+        }
+    }
+}

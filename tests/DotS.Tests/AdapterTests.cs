@@ -1,0 +1,63 @@
+using System.Windows.Forms;
+using Xunit;
+
+namespace DotS.Tests {
+    public class AdapterTests {
+        [Fact]
+        public void WindowConnectsShowsNameAndVersionAndDisconnects() {
+            using ( StandIn standIn = new StandIn( "--version 2.5" ) )
+            using ( dotSForm form = new dotSForm() ) {
+                form.Show();
+                StandIn.Find<ComboBox>( form, "portBox" ).Text = standIn.Port;
+
+                StandIn.Find<Button>( form, "connectButton" ).PerformClick();
+                Assert.Equal( "Adapter: ZL.S-F32", StandIn.Find<Label>( form, "nameLabel" ).Text );
+                Assert.Equal( "Version: 2.5", StandIn.Find<Label>( form, "versionLabel" ).Text );
+                Assert.True( StandIn.Find<Button>( form, "disconnectButton" ).Enabled );
+
+                StandIn.Find<Button>( form, "disconnectButton" ).PerformClick();
+                Assert.Equal( "Adapter: Unknown", StandIn.Find<Label>( form, "nameLabel" ).Text );
+                Assert.Equal( "Version: Unknown", StandIn.Find<Label>( form, "versionLabel" ).Text );
+                Assert.True( StandIn.Find<Button>( form, "connectButton" ).Enabled );
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void ConnectSwitchesModeFromF64AndRejectsUnknownNames() {
+            using ( StandIn standIn = new StandIn( "--name ZTC-F64" ) ) {
+                SerialInterface serialInterface = StandIn.Open( standIn.Port );
+                Adapter adapter = new Adapter( serialInterface );
+                adapter.Connect();
+                Assert.Equal( "ZL.S-F32", adapter.Name );
+                serialInterface.Dispose();
+            }
+
+            using ( StandIn standIn = new StandIn( "--name ZX-99" ) ) {
+                SerialInterface serialInterface = StandIn.Open( standIn.Port );
+                Adapter adapter = new Adapter( serialInterface );
+                AdapterUnsupportedException e = Assert.Throws<AdapterUnsupportedException>( () => adapter.Connect() );
+                Assert.Equal( "ZX-99", e.Name );
+                Assert.False( adapter.IsConnected );
+                Assert.Equal( "Unknown", adapter.Name );
+                serialInterface.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ErrorRepliesMapToExceptions() {
+            SerialInterface serialInterface = new SerialInterface( 9600, System.IO.Ports.Parity.None, 8, System.IO.Ports.StopBits.One, 1000 );
+            Assert.Throws<InvalidPropertyException>( () => serialInterface.HandleError( ">Error2" ) );
+            Assert.Throws<WriteToReadonlyPropertyException>( () => serialInterface.HandleError( ">Error3" ) );
+            Assert.Throws<DeviceTimeoutException>( () => serialInterface.HandleError( ">Error9" ) );
+            Assert.Throws<InvalidResponseException>( () => serialInterface.HandleError( ">Error5" ) );
+            serialInterface.Dispose();
+
+            using ( StandIn standIn = new StandIn() ) {
+                serialInterface = StandIn.Open( standIn.Port );
+                Assert.Throws<InvalidPropertyException>( () => serialInterface.ReadAdapterProperty( 12 ) );
+                serialInterface.Dispose();
+            }
+        }
+    }
+}
