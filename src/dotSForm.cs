@@ -17,6 +17,8 @@ namespace DotS {
         private Button disconnectButton;
         private Label nameLabel;
         private Label versionLabel;
+        private CheckBox[] signalBoxes = new CheckBox[6];
+        private Button refreshButton;
 
         public dotSForm() {
             Text = "DotS";
@@ -40,9 +42,26 @@ namespace DotS {
             adapter_NameChanged( adapter.Name );
             adapter_SoftwareVersionChanged( adapter.SoftwareVersion );
 
+            foreach ( Signal signal in Enum.GetValues( typeof( Signal ) ) ) {
+                CheckBox signalBox = new CheckBox();
+                signalBox.Name = "signal" + signal.ToString();
+                signalBox.Text = signal.ToString();
+                signalBox.Tag = signal;
+                // The box shows only what the adapter holds; a click asks the adapter to toggle.
+                signalBox.AutoCheck = false;
+                if ( signal != Signal.RTS && signal != Signal.FLT ) {
+                    signalBox.Click += new EventHandler( signalBox_Click );
+                }
+                signalBox.SetBounds( 10 + (int)signal * 70, 75, 65, 25 );
+                signalBox.Parent = this;
+                signalBoxes[(int)signal] = signalBox;
+            }
+            refreshButton = CreateButton( "refreshButton", "Refresh", 430, 75, new EventHandler( refreshButton_Click ) );
+
             adapter.NameChanged += new Event<string>( adapter_NameChanged );
             adapter.SoftwareVersionChanged += new Event<string>( adapter_SoftwareVersionChanged );
-            adapter.Connected += new Event( UpdateControls );
+            adapter.UpstreamSignalUpdated += new Event<Signal>( adapter_UpstreamSignalUpdated );
+            adapter.Connected += new Event( adapter_Connected );
             adapter.Disconnected += new Event( UpdateControls );
             serialInterface.Connected += new Event( UpdateControls );
             serialInterface.Disconnected += new Event( UpdateControls );
@@ -75,6 +94,29 @@ namespace DotS {
 
         private void adapter_SoftwareVersionChanged( string version ) {
             versionLabel.Text = "Version: " + version;
+        }
+
+        private void adapter_UpstreamSignalUpdated( Signal signal ) {
+            signalBoxes[(int)signal].Checked = adapter.GetUpstreamSignal( signal );
+        }
+
+        /// <summary>
+        /// Adapter.Connect reads the signal lines before it is connected and so fires no signal
+        /// event; they are shown here instead.
+        /// </summary>
+        private void adapter_Connected() {
+            foreach ( Signal signal in Enum.GetValues( typeof( Signal ) ) ) {
+                adapter_UpstreamSignalUpdated( signal );
+            }
+            UpdateControls();
+        }
+
+        private void signalBox_Click( object sender, EventArgs e ) {
+            adapter.ToggleUpstreamSignal( (Signal)( (Control)sender ).Tag );
+        }
+
+        private void refreshButton_Click( object sender, EventArgs e ) {
+            adapter.ReadUpstreamSignals( serialInterface );
         }
 
         private void connectButton_Click( object sender, EventArgs e ) {
@@ -110,6 +152,10 @@ namespace DotS {
             portBox.Enabled = !connected;
             connectButton.Enabled = !connected;
             disconnectButton.Enabled = connected;
+            foreach ( CheckBox signalBox in signalBoxes ) {
+                signalBox.Enabled = connected;
+            }
+            refreshButton.Enabled = connected;
         }
     }
 }

@@ -4,6 +4,7 @@
 Opens a pseudo-terminal, prints the path that the program opens as its serial port, and answers
 the bus protocol as src/SerialInterface.cs speaks it: each command and each reply is one line
 ending in "\\r". Run: python3 stubs/adapter.py [--link PATH] [--name NAME] [--version VERSION]
+[--signal SIG=0|1]...
 """
 import argparse
 import os
@@ -16,10 +17,14 @@ parser = argparse.ArgumentParser()
 parser.add_argument("--link", help="also make a symlink to the port at this path")
 parser.add_argument("--name", default="ZL.S-F32", help="ZTC-F64 switches to ZL.S-F32 on F32")
 parser.add_argument("--version", default="1.0")
+parser.add_argument("--signal", action="append", default=[], help="a line set at start, e.g. FLT=1")
 args = parser.parse_args()
 
 name = args.name
 signals = dict.fromkeys(SIGNALS, 0)
+for setting in args.signal:
+    signal, value = setting.split("=")
+    signals[signal] = int(value)
 
 
 def answer(command):
