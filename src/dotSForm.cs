@@ -11,6 +11,8 @@ namespace DotS {
     public class dotSForm : Form {
         private SerialInterface serialInterface;
         private Adapter adapter;
+        private DeviceDisplay deviceDisplay = new DeviceDisplay();
+        private PropertyTable propertyTable;
 
         private ComboBox portBox;
         private Button connectButton;
@@ -19,10 +21,20 @@ namespace DotS {
         private Label versionLabel;
         private CheckBox[] signalBoxes = new CheckBox[6];
         private Button refreshButton;
+        private NumericUpDown addressBox;
+        private Button loadButton;
+        private Button resetButton;
+        private Label addressLabel;
+        private Label productCodeLabel;
+        private Label catalogListingLabel;
+        private Label deviceVersionLabel;
+        private Label warningsLabel;
+        private Label faultsLabel;
+        private Panel propertyPanel;
 
         public dotSForm() {
             Text = "DotS";
-            ClientSize = new Size( 640, 480 );
+            ClientSize = new Size( 800, 600 );
 
             serialInterface = new SerialInterface( 9600, Parity.None, 8, StopBits.One, 1000 );
             adapter = new Adapter( serialInterface );
@@ -58,14 +70,41 @@ namespace DotS {
             }
             refreshButton = CreateButton( "refreshButton", "Refresh", 430, 75, new EventHandler( refreshButton_Click ) );
 
+            addressBox = new NumericUpDown();
+            addressBox.Name = "addressBox";
+            addressBox.Maximum = DeviceDisplay.DEVICE_ADDRESS_NONE - 1;
+            addressBox.SetBounds( 10, 110, 60, 25 );
+            addressBox.Parent = this;
+            loadButton = CreateButton( "loadButton", "Load", 80, 110, new EventHandler( loadButton_Click ) );
+            resetButton = CreateButton( "resetButton", "Reset to defaults", 170, 110, new EventHandler( resetButton_Click ) );
+            resetButton.Width = 130;
+
+            addressLabel = CreateLabel( "addressLabel", 10, 140 );
+            productCodeLabel = CreateLabel( "productCodeLabel", 220, 140 );
+            catalogListingLabel = CreateLabel( "catalogListingLabel", 430, 140 );
+            deviceVersionLabel = CreateLabel( "deviceVersionLabel", 10, 165 );
+            warningsLabel = CreateLabel( "warningsLabel", 220, 165 );
+            faultsLabel = CreateLabel( "faultsLabel", 430, 165 );
+            deviceDisplay_AddressChanged( deviceDisplay.Address );
+
+            // PropertyTable needs a ScrollableControl parent.
+            propertyPanel = new Panel();
+            propertyPanel.Name = "propertyPanel";
+            propertyPanel.AutoScroll = true;
+            propertyPanel.SetBounds( 0, 195, ClientSize.Width, ClientSize.Height - 195 );
+            propertyPanel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            propertyPanel.Parent = this;
+            deviceDisplay_DeviceChanged( null );
+
             adapter.NameChanged += new Event<string>( adapter_NameChanged );
             adapter.SoftwareVersionChanged += new Event<string>( adapter_SoftwareVersionChanged );
             adapter.UpstreamSignalUpdated += new Event<Signal>( adapter_UpstreamSignalUpdated );
             adapter.Connected += new Event( adapter_Connected );
             adapter.Disconnected += new Event( UpdateControls );
+            deviceDisplay.AddressChanged += new Event<byte>( deviceDisplay_AddressChanged );
+            deviceDisplay.DeviceChanged += new Event<Device>( deviceDisplay_DeviceChanged );
             serialInterface.Connected += new Event( UpdateControls );
             serialInterface.Disconnected += new Event( UpdateControls );
-            FormClosed += new FormClosedEventHandler( dotSForm_FormClosed );
 
             UpdateControls();
         }
@@ -119,6 +158,41 @@ namespace DotS {
             adapter.ReadUpstreamSignals( serialInterface );
         }
 
+        private void deviceDisplay_AddressChanged( byte address ) {
+            addressLabel.Text = "Address: " + address.ToString();
+        }
+
+        private void deviceDisplay_DeviceChanged( Device device ) {
+            productCodeLabel.Text = "Product code: " + deviceDisplay.ProductCode;
+            catalogListingLabel.Text = "Catalog listing: " + deviceDisplay.CatalogListing;
+            deviceVersionLabel.Text = "Software version: " + deviceDisplay.SoftwareVersion;
+            warningsLabel.Text = "Warnings: " + deviceDisplay.Warnings;
+            faultsLabel.Text = "Faults: " + deviceDisplay.Faults;
+
+            if ( propertyTable != null ) {
+                propertyTable.Dispose();
+                propertyTable = null;
+            }
+            if ( device != null ) {
+                propertyTable = new PropertyTable( propertyPanel, device );
+            }
+            UpdateControls();
+        }
+
+        private void loadButton_Click( object sender, EventArgs e ) {
+            try {
+                deviceDisplay.LoadDevice( serialInterface, (byte)addressBox.Value );
+            } catch ( DeviceTypeMissingException ex ) {
+                MessageBox.Show( this, "There is no definition file for device type " + ex.Type.ToString() + ".", "Load" );
+            } catch ( Exception ex ) when ( ex is DeviceTimeoutException || ex is TimeoutException ) {
+                MessageBox.Show( this, "No device answered at address " + addressBox.Value.ToString() + ".", "Load" );
+            }
+        }
+
+        private void resetButton_Click( object sender, EventArgs e ) {
+            propertyTable.ResetToDefaults();
+        }
+
         private void connectButton_Click( object sender, EventArgs e ) {
             try {
                 serialInterface.Connect( portBox.Text );
@@ -139,11 +213,18 @@ namespace DotS {
 
         private void disconnectButton_Click( object sender, EventArgs e ) {
             adapter.Disconnect();
+            deviceDisplay.Disconnect();
             serialInterface.Disconnect();
         }
 
-        private void dotSForm_FormClosed( object sender, FormClosedEventArgs e ) {
-            serialInterface.Dispose();
+        /// <summary>
+        /// Runs when the window closes, and closes the port and log.txt.
+        /// </summary>
+        protected override void Dispose( bool disposing ) {
+            if ( disposing ) {
+                serialInterface.Dispose();
+            }
+            base.Dispose( disposing );
         }
 
         private void UpdateControls() {
@@ -156,6 +237,10 @@ namespace DotS {
                 signalBox.Enabled = connected;
             }
             refreshButton.Enabled = connected;
+            addressBox.Enabled = connected;
+            loadButton.Enabled = connected;
+            resetButton.Enabled = connected && propertyTable != null;
+            propertyPanel.Enabled = connected;
         }
     }
 }

@@ -19,7 +19,6 @@ namespace DotS.Tests {
                 Assert.Equal( "Adapter: Unknown", StandIn.Find<Label>( form, "nameLabel" ).Text );
                 Assert.Equal( "Version: Unknown", StandIn.Find<Label>( form, "versionLabel" ).Text );
                 Assert.True( StandIn.Find<Button>( form, "connectButton" ).Enabled );
-                form.Close();
             }
         }
 

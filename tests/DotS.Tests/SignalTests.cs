@@ -8,10 +8,7 @@ namespace DotS.Tests {
         [Fact]
         public void WindowShowsTogglesAndRefreshesSignals() {
             using ( StandIn standIn = new StandIn( "--signal FLT=1" ) )
-            using ( dotSForm form = new dotSForm() ) {
-                form.Show();
-                StandIn.Find<ComboBox>( form, "portBox" ).Text = standIn.Port;
-                StandIn.Find<Button>( form, "connectButton" ).PerformClick();
+            using ( dotSForm form = standIn.ConnectedForm() ) {
                 Assert.True( StandIn.Find<CheckBox>( form, "signalFLT" ).Checked );
                 Assert.False( StandIn.Find<CheckBox>( form, "signalDIR" ).Checked );
 
@@ -24,7 +21,6 @@ namespace DotS.Tests {
                 dir.Checked = false;
                 StandIn.Find<Button>( form, "refreshButton" ).PerformClick();
                 Assert.True( dir.Checked );
-                form.Close();
             }
         }
 

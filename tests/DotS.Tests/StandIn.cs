@@ -36,6 +36,14 @@ namespace DotS.Tests {
             return serialInterface;
         }
 
+        public dotSForm ConnectedForm() {
+            dotSForm form = new dotSForm();
+            form.Show();
+            Find<ComboBox>( form, "portBox" ).Text = Port;
+            Find<Button>( form, "connectButton" ).PerformClick();
+            return form;
+        }
+
         public static T Find<T>( Form form, string name ) where T : Control {
             return (T)form.Controls.Find( name, true ).Single();
         }
