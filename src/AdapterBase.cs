@@ -174,8 +174,8 @@ public class AdapterBase {
 						connected();
 					}
 				} else {
-					// Disconnect clears the name and product code before setting this to false, so
-					// Disconnected handlers already see Unknown and no product code.
+					// Disconnect clears the name, software version and product code before setting
+					// this to false, so Disconnected handlers already see Unknown and no product code.
 					if(disconnected != null) {
 						disconnected();
 					}
