@@ -6,11 +6,7 @@ namespace DotS.Tests {
         [Fact]
         public void WindowConnectsShowsNameAndVersionAndDisconnects() {
             using ( StandIn standIn = new StandIn( "--version 2.5" ) )
-            using ( dotSForm form = new dotSForm() ) {
-                form.Show();
-                StandIn.Find<ComboBox>( form, "portBox" ).Text = standIn.Port;
-
-                StandIn.Find<Button>( form, "connectButton" ).PerformClick();
+            using ( dotSForm form = standIn.ConnectedForm() ) {
                 Assert.Equal( "Adapter: ZL.S-F32", StandIn.Find<Label>( form, "nameLabel" ).Text );
                 Assert.Equal( "Version: 2.5", StandIn.Find<Label>( form, "versionLabel" ).Text );
                 Assert.True( StandIn.Find<Button>( form, "disconnectButton" ).Enabled );
@@ -45,15 +41,12 @@ namespace DotS.Tests {
 
         [Fact]
         public void ErrorRepliesMapToExceptions() {
-            SerialInterface serialInterface = new SerialInterface( 9600, System.IO.Ports.Parity.None, 8, System.IO.Ports.StopBits.One, 1000 );
-            Assert.Throws<InvalidPropertyException>( () => serialInterface.HandleError( ">Error2" ) );
-            Assert.Throws<WriteToReadonlyPropertyException>( () => serialInterface.HandleError( ">Error3" ) );
-            Assert.Throws<DeviceTimeoutException>( () => serialInterface.HandleError( ">Error9" ) );
-            Assert.Throws<InvalidResponseException>( () => serialInterface.HandleError( ">Error5" ) );
-            serialInterface.Dispose();
-
             using ( StandIn standIn = new StandIn() ) {
-                serialInterface = StandIn.Open( standIn.Port );
+                SerialInterface serialInterface = StandIn.Open( standIn.Port );
+                Assert.Throws<InvalidPropertyException>( () => serialInterface.HandleError( ">Error2" ) );
+                Assert.Throws<WriteToReadonlyPropertyException>( () => serialInterface.HandleError( ">Error3" ) );
+                Assert.Throws<DeviceTimeoutException>( () => serialInterface.HandleError( ">Error9" ) );
+                Assert.Throws<InvalidResponseException>( () => serialInterface.HandleError( ">Error5" ) );
                 Assert.Throws<InvalidPropertyException>( () => serialInterface.ReadAdapterProperty( 12 ) );
                 serialInterface.Dispose();
             }
