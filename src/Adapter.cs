@@ -118,9 +118,9 @@ public class Adapter : AdapterBase {
 		ReadUpstreamSignals(port);
 
 		// set that we're connected
-		IsConnected = true;
 		Name = name;
 		SoftwareVersion = soft;
+		IsConnected = true;
 
 	}
 

@@ -167,9 +167,8 @@ public class AdapterBase {
 
 				// fire event based on value
 				if(isConnected) {
-					// Connect sets this to true before the name and version setters run, so
-					// Connected handlers still see the Unknown name and version instead of the
-					// values that were just read.
+					// Connect sets the name and version before this, so Connected handlers
+					// already see the values that were just read.
 					if(connected != null) {
 						connected();
 					}

@@ -92,12 +92,13 @@ namespace DotS {
 
             StreamReader file;
             try {
-                // The StreamReader is never closed here, so the file stays open until collected.
                 file = new StreamReader( "device" + type.ToString() + ".txt" );
             } catch ( FileNotFoundException ) {
                 throw new DeviceTypeMissingException( type );
             }
 
+            // Closed once read, or when a line fails to parse.
+            using ( file )
             while ( !file.EndOfStream ) {
                 string line = file.ReadLine();
                 // Line format: number, name, description, ro/rw, type, then for numeric types two

@@ -22,10 +22,11 @@ namespace DotS {
                 return current.ToString();
             }
             set {
-                current = int.Parse(value);
-                if (current < 0 || current >= options.Count) {
+                int index = int.Parse(value);
+                if (index < 0 || index >= options.Count) {
                     throw new IndexOutOfRangeException();
                 }
+                current = index;
             }
         }
 

@@ -194,7 +194,7 @@ namespace DotS {
 
                 try {
                     val = float.Parse( text );                  
-                } catch ( FormatException ) {
+                } catch ( Exception e ) when ( e is FormatException || e is OverflowException ) {
                     writeBox.Text = Property.Value;
                     return Property.Value;
                 }

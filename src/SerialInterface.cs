@@ -58,9 +58,10 @@ namespace DotS {
         }
 
         /// <summary>
-        /// Calling this again replaces the port field without closing the earlier port.
+        /// Calling this again closes the earlier port first.
         /// </summary>
         public void Connect( string portName ) {
+            Disconnect();
             port = new SerialPort( portName, baudRate, parity, dataBits, stopBits );
             port.ReadTimeout = timeOut;
             // Replies are read up to a carriage return, matching the terminator WriteLine sends.

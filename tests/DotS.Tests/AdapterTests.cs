@@ -23,8 +23,10 @@ namespace DotS.Tests {
             using ( StandIn standIn = new StandIn( "--name ZTC-F64" ) ) {
                 SerialInterface serialInterface = StandIn.Open( standIn.Port );
                 Adapter adapter = new Adapter( serialInterface );
+                string seen = null;
+                adapter.Connected += () => seen = adapter.Name + " " + adapter.SoftwareVersion;
                 adapter.Connect();
-                Assert.Equal( "ZL.S-F32", adapter.Name );
+                Assert.Equal( "ZL.S-F32 1.0", seen );
                 serialInterface.Dispose();
             }
 

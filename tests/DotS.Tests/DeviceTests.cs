@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -54,6 +55,12 @@ namespace DotS.Tests {
                 Load( form, 3 );
                 Assert.Equal( "101", Cell<Label>( form, 3, 1 ).Text );
             }
+
+            // Text too large for a float gives back the current value, as unparsable text does.
+            TableLayoutPanel table = new TableLayoutPanel();
+            FloatPropertyRow row = new FloatPropertyRow( table, new FloatProperty( 3, "Current", "", PropertyAccess.READ_WRITE, 1.5f, 0f, 20f ), 0 );
+            table.GetControlFromPosition( 4, 0 ).Text = "1e40";
+            Assert.Equal( "1.5", row.WriteValue );
         }
 
         [Fact]
@@ -96,6 +103,8 @@ namespace DotS.Tests {
                 EnumProperty mode = Assert.IsType<EnumProperty>( device.GetProperty( 3 ) );
                 Assert.Equal( new[] { "Off", "Manual", "Auto" }, mode.GetOptions() );
                 Assert.Equal( PropertyAccess.READ_WRITE, mode.Access );
+                Assert.Throws<IndexOutOfRangeException>( () => mode.Value = "3" );
+                Assert.Equal( "Off", mode.TextValue );
                 serialInterface.Dispose();
             }
         }
