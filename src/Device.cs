@@ -120,25 +120,25 @@ namespace DotS {
 
                 switch ( type ) {
                     case PropertyType.INT:
-                        int intCurrentValue = int.Parse( fields[5] );
-                        int intMinimum = int.Parse( fields[6] );
+                        int intMinimum = int.Parse( fields[5] );
+                        int intMaximum = int.Parse( fields[6] );
                         // The first limit is passed as both current value and minimum, and the
                         // second as maximum, matching the constructor order current, minimum,
                         // maximum.
-                        propertyList.Add( new IntProperty( number, name, description, access, intCurrentValue, intCurrentValue, intMinimum ) );
+                        propertyList.Add( new IntProperty( number, name, description, access, intMinimum, intMinimum, intMaximum ) );
 
                         break;
 
                     case PropertyType.BINARY:
-                        int binCurrentValue = int.Parse( fields[5] );
-                        int binMinimum = int.Parse( fields[6] );
-                        propertyList.Add( new BinaryProperty( number, name, description, access, binCurrentValue, binCurrentValue, binMinimum ) );
+                        int binMinimum = int.Parse( fields[5] );
+                        int binMaximum = int.Parse( fields[6] );
+                        propertyList.Add( new BinaryProperty( number, name, description, access, binMinimum, binMinimum, binMaximum ) );
                         break;
 
                     case PropertyType.FLOAT:
-                        float floatCurrentValue = float.Parse( fields[5] );
-                        float floatMinimum = float.Parse( fields[6] );
-                        propertyList.Add( new FloatProperty( number, name, description, access, floatCurrentValue, floatCurrentValue, floatMinimum ) );
+                        float floatMinimum = float.Parse( fields[5] );
+                        float floatMaximum = float.Parse( fields[6] );
+                        propertyList.Add( new FloatProperty( number, name, description, access, floatMinimum, floatMinimum, floatMaximum ) );
                         break;
 
                     case PropertyType.ENUM:
