@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 
 namespace DotS {
 /// <summary>
@@ -81,10 +80,9 @@ public class Adapter : AdapterBase {
 	public void Connect() {
 
 		// get the name of the adapter
-		string nameProp = port.ReadAdapterProperty(PROP_NAME);
 		// The property text may arrive wrapped in double quotes. Trim only strips quote characters
 		// from the two ends and leaves any spaces, so " ZL.S-F32" would not match.
-		string name = nameProp.Trim(new char[] { '"' });
+		string name = port.ReadAdapterProperty(PROP_NAME).Trim(new char[] { '"' });
 
 		// check if it switches modes
 		if(name == NAME_F64) {
@@ -93,11 +91,10 @@ public class Adapter : AdapterBase {
 			port.WriteModeSwitch();
 
 			// read the name of the adapter again
-			nameProp = port.ReadAdapterProperty(PROP_NAME);
 			// After the mode switch the name is read again, and only this second name decides
 			// whether the adapter is supported. A combined unit that still reports its old name is
 			// rejected.
-			name = nameProp.Trim(new char[] { '"' });
+			name = port.ReadAdapterProperty(PROP_NAME).Trim(new char[] { '"' });
 
 		}
 
@@ -109,12 +106,11 @@ public class Adapter : AdapterBase {
 		}
 
 		// get the software version of the adapter
-		string softProp = port.ReadAdapterProperty(PROP_SOFTWARE_VERSION);
-		// The signals are read next, while IsConnected is still false, so ReadUpstreamSignals
-		// fires no signal events during a first connect.
-		string soft = softProp.Trim(new char[] { '"' });
+		string soft = port.ReadAdapterProperty(PROP_SOFTWARE_VERSION).Trim(new char[] { '"' });
 
 		// read the upstream signal lines
+		// They are read while IsConnected is still false, so ReadUpstreamSignals fires no signal
+		// events during a first connect.
 		ReadUpstreamSignals(port);
 
 		// set that we're connected

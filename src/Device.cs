@@ -77,10 +77,9 @@ namespace DotS {
             try {
                 // Expected as two whitespace-separated fields, warnings first; fewer fields throws
                 // IndexOutOfRangeException, which is not caught here.
-                string warningsAndFaults = serialPort.ReadDeviceProperty( address, PROP_WARNINGS_AND_FAULTS );
-                string[] WnFSplit = warningsAndFaults.Split();
-                warnings = WnFSplit[0];
-                faults = WnFSplit[1];
+                string[] warningsAndFaults = serialPort.ReadDeviceProperty( address, PROP_WARNINGS_AND_FAULTS ).Split();
+                warnings = warningsAndFaults[0];
+                faults = warningsAndFaults[1];
             } catch ( InvalidPropertyException ) {
                 warnings = "No Data";
                 faults = "No Data";
