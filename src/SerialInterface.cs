@@ -30,8 +30,8 @@ namespace DotS {
         private bool isConnected;
         public bool IsConnected {
             get { return isConnected; }
-            // Events fire only when the value actually flips, so connecting twice raises Connected
-            // once.
+            // Events fire only when the value actually flips, so disconnecting twice raises
+            // Disconnected once.
             protected set {
                 if (isConnected != value) {
                     isConnected = value;
